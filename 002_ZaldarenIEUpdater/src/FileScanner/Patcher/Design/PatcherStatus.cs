@@ -1,0 +1,14 @@
+namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
+{
+	/// <summary>
+	/// idle is zero, the default; complete and cancelled are distinct end states.
+	/// </summary>
+	public enum PatcherStatus
+	{
+		idle,
+		scanning,
+		updating,
+		complete,
+		cancelled
+	}
+}
