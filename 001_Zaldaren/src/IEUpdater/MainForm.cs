@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace IEUpdater
+namespace Zaldaren.IEUpdater
 {
     /// <summary>
     /// Hosts the wizard pages stacked in one spot. List order is step order, and the single visible

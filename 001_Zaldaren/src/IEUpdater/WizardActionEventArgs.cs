@@ -1,6 +1,6 @@
 using System;
 
-namespace IEUpdater
+namespace Zaldaren.IEUpdater
 {
     /// <summary>
     /// MainForm acts on Action values "gotonextpage", "gotoprevpage", "startover" and

@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using IEUpdater.FileScanner.Patcher.Design;
+using Zaldaren.IEUpdater.FileScanner.Patcher.Design;
 using System.IO;
 using Microsoft.Win32;
 
-namespace IEUpdater
+namespace Zaldaren.IEUpdater
 {
     public class page2_Scan : WizardPageBase
     {
@@ -203,7 +203,7 @@ namespace IEUpdater
                 }
 
                 // The patch type and connection info are set only after every check has passed.
-                GetPatcher.Instance.Progress.PatchType = PatcherType.FTP;
+                GetPatcher.Instance.Progress.PatchType = PatcherType.Ftp;
                 Ftp.FtpConnectionInfo info = new Ftp.FtpConnectionInfo(scanFtpCtrl.FtpServer, scanFtpCtrl.FtpPort,
                     scanFtpCtrl.FtpUsername, scanFtpCtrl.FtpPassword, scanFtpCtrl.FtpFolder);
                 GetPatcher.Instance.FtpConnectionInfo = info;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
-namespace IEUpdater
+namespace Zaldaren.IEUpdater
 {
     /// <summary>
     /// Lists drives and an extra folder. Its list and text box fields are public because page2_Scan

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using System.Text.RegularExpressions;
 
 namespace ZipRename
@@ -208,7 +208,7 @@ namespace ZipRename
 
                         // Directory entries end in a separator; for those only the folder is
                         // created.
-                        if (!unzipFileName.EndsWith(@"\"))
+                        if (!unzipFileName.EndsWith(@"\") && !unzipFileName.EndsWith("/"))
                         {
                             // Existing files are overwritten.
                             using (FileStream fs = new FileStream(unzipFileName, FileMode.Create))

@@ -26,7 +26,7 @@ namespace Zaldaren.IEUpdater
         private const string IE6ABOVE_LINE4 = "var nIndex2 = strVersion.indexOf(\".\", nIndex1)";
         private const string IE6ABOVE_LINE5 = "if (nIndex1 >= 0 && nIndex2 > nIndex1) { IE6Above = (Number(strVersion.substring(nIndex1, nIndex2)) >= 6); }";
         private const string IE6_DEFINITION_FIND = "var IE6 = ((document.all)&&(navigator.appVersion.indexOf(\"MSIE 6.\")!=-1)) ? true : false;";
-        private const string IE6_DEFINITION_REPLACE = "var IE6 = IE6Above;";
+        internal const string IE6_DEFINITION_REPLACE = "var IE6 = IE6Above;";
         private const string REMOVE_CONDITION = "if(NS4)";
 
         public PresenterHtmlUpdater()

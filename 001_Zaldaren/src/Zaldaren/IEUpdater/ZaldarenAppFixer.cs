@@ -51,12 +51,12 @@ namespace Zaldaren.IEUpdater
 
                 // PatchType must be set before StartScan so the progress object reports a scan
                 // rather than an update.
-                oProgress.PatchType = PatcherType.Scan;
+                oProgress.PatchType = PatcherType.Local;
                 oPatch.StartScan();
                 
                 // StartScan returns before the work is done; polling every 250 ms keeps this
                 // method synchronous for the command-line path.
-                while (oProgress.Status == PatcherStatus.InProgress || oProgress.Status == PatcherStatus.Start)
+                while (oProgress.Status == PatcherStatus.scanning || oProgress.Status == PatcherStatus.idle)
                 {
                     System.Threading.Thread.Sleep(250);
                 }
@@ -68,7 +68,7 @@ namespace Zaldaren.IEUpdater
                     {
                         // Only files with a replacement available are marked; any other status is
                         // left untouched by the update.
-                        if (file.Status == MatchingFileStatus.ReplaceFileFound)
+                        if (file.Status == MatchingFileStatus.needsUpdating)
                             file.DoUpdate = true;
                     }
 
@@ -76,8 +76,8 @@ namespace Zaldaren.IEUpdater
                     oPatch.StartUpdate();
 
                     // The update also runs in the background, so this waits until the status
-                    // leaves InProgress and Updating.
-                    while (oProgress.Status == PatcherStatus.InProgress || oProgress.Status == PatcherStatus.Updating)
+                    // leaves scanning and updating.
+                    while (oProgress.Status == PatcherStatus.scanning || oProgress.Status == PatcherStatus.updating)
                     {
                         System.Threading.Thread.Sleep(250);
                     };

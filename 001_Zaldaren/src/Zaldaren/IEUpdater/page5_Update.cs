@@ -99,7 +99,7 @@ namespace Zaldaren.IEUpdater
 
             switch (GetPatcher.Instance.Progress.Status)
             {
-                case PatcherStatus.Complete:
+                case PatcherStatus.complete:
                     ListViewItem item = new ListViewItem();
                     item.Text = "Update Complete!";
                     item.Selected = true;
@@ -116,7 +116,7 @@ namespace Zaldaren.IEUpdater
                     linkScanAgain.Visible = true;
                     break;
 
-                case PatcherStatus.Cancelled:
+                case PatcherStatus.cancelled:
                     ListViewItem item2 = new ListViewItem();
                     item2.Text = "Update Cancelled!";
                     item2.Selected = true;

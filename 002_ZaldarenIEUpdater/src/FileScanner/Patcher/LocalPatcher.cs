@@ -195,18 +195,18 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
         /// backup suffix instead, which the zip patch set then ignores when scanning. Returns null
         /// when all ten names already exist.
         /// </summary>
-        private static string GetBackupFilename(string source)
+        internal static string GetBackupFilename(string source, Predicate<string> exists = null)
         {
             string backupFile = "";
             for (int i = 1; i <= 10; i++)
             {
                 string ext = Path.GetExtension(source);
                 string postfix = "_backup";
-                if (ext == ".zip") postfix = ZipPatchSet.ZIP_BACKUP_11;
+                if (ext == ".zip") postfix = Path.GetFileNameWithoutExtension(ZipPatchSet.ZIP_BACKUP_11);
 
                 backupFile = Path.GetFileNameWithoutExtension(source) + postfix + (i == 1 ? "" : i.ToString()) + ext;
                 string backup = Path.GetDirectoryName(source) + Path.DirectorySeparatorChar + backupFile;
-                if (!File.Exists(backup))
+                if (!(exists ?? File.Exists)(backup))
                 {
                     return backup;
                 }

@@ -79,7 +79,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
                     patcher.Search(FtpConnectionInfo.Folder);
                 }
             }
-            else if (Progress.PatchType == PatcherType.Disk)
+            else if (Progress.PatchType == PatcherType.Local)
             {
                 // search each local path
                 foreach (string path in PathsToScan)
@@ -131,13 +131,13 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
                 FtpPatcher patcher = new FtpPatcher(Progress, PatchSets, FtpConnectionInfo, ScanZips);
                 patcher.Update();
             }
-            else if (Progress.PatchType == PatcherType.Disk)
+            else if (Progress.PatchType == PatcherType.Local)
             {
                 LocalPatcher patcher = new LocalPatcher(Progress, PatchSets, ScanZips);
                 patcher.Update();
             }
 
-            if (Progress.CancelScanning)
+            if (Progress.CancelUpdating)
             {
                 Progress.Status = PatcherStatus.cancelled;
             }
