@@ -75,6 +75,8 @@ namespace Zaldaren.IEUpdater
                     }
                     else if (nLine > 15)
                         break;
+                    // As in UpdateFile, nothing after the version line counts until it is old.
+                    continue;
                 }
                 // Lines up to the marker are skipped; when no marker is found within 50 lines the
                 // file counts as not old.
