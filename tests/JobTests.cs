@@ -125,6 +125,11 @@ namespace Tests
         public void WizardWalksLocalAndFtpScansAndRemembersTheChoice()
         {
             string tree = TestEnv.CourseTree(TestEnv.NewTree());
+            // Enough rows for the update list to scroll.
+            for (int i = 0; i < 40; i++)
+            {
+                File.Copy(TestEnv.Bad("EN", "en.js"), Path.Combine(Directory.CreateDirectory(Path.Combine(tree, "more", i.ToString())).FullName, "en.js"));
+            }
             TestEnv.StartFtp();
             TestEnv.CourseTree(Path.Combine(TestEnv.FtpRoot, "site2"));
             try
@@ -168,7 +173,7 @@ namespace Tests
                 page4_Choose choose = Page<page4_Choose>(form);
                 TestEnv.WaitWhile(() => !choose.Visible);
                 ListView files = Find<ListView>(choose, "listFiles");
-                Assert.Equal(3, files.Items.Cast<ListViewItem>().Count(item => item.Checked));
+                Assert.Equal(43, files.Items.Cast<ListViewItem>().Count(item => item.Checked));
                 files.Items.Cast<ListViewItem>().Single(item => item.Text.EndsWith("player.html")).Checked = false;
                 Find<Button>(choose, "btnUpdate").PerformClick();
 

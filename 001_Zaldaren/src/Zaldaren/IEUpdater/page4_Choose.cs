@@ -31,6 +31,7 @@ namespace Zaldaren.IEUpdater
         {
             base.ActivatePage();
 
+            listFiles.BeginUpdate();
             listFiles.Items.Clear();
             foreach (MatchingFile file in GetPatcher.Instance.Progress.MatchingFiles)
             {
@@ -42,6 +43,7 @@ namespace Zaldaren.IEUpdater
                     listFiles.Items.Add(item);
                 }
             }
+            listFiles.EndUpdate();
 
             if (listFiles.Items.Count == 0)
             {

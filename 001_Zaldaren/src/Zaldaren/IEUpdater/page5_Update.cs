@@ -102,11 +102,11 @@ namespace Zaldaren.IEUpdater
                 case PatcherStatus.complete:
                     ListViewItem item = new ListViewItem();
                     item.Text = "Update Complete!";
-                    item.Selected = true;
                     System.Drawing.Font font = new System.Drawing.Font("Tahoma", 8, System.Drawing.FontStyle.Bold);
 
                     item.Font = font;
                     listUpdates.Items.Add(item);
+                    item.Selected = true;
                     item.EnsureVisible();
 
                     btnStopClose.Text = "Close";
@@ -119,8 +119,8 @@ namespace Zaldaren.IEUpdater
                 case PatcherStatus.cancelled:
                     ListViewItem item2 = new ListViewItem();
                     item2.Text = "Update Cancelled!";
-                    item2.Selected = true;
                     listUpdates.Items.Add(item2);
+                    item2.Selected = true;
                     item2.EnsureVisible();
 
                     btnStopClose.Text = "Close";
@@ -152,8 +152,8 @@ namespace Zaldaren.IEUpdater
             // The filename is kept in Tag so the error dialog can name the file.
             item.Tag = e.Filename;
             item.Text = "Updating file --> " + e.Filename + "...";
-            item.Selected = true;
             listUpdates.Items.Add(item);
+            item.Selected = true;
             item.EnsureVisible();
             // For example, "3 of 57 files have been updated."
             lblProgress.Text = e.Complete + " of " + e.Total + " files have been updated.";
