@@ -182,11 +182,13 @@ namespace Tests
             string source = dir + "\\source";
             Write(dir, "source/a.txt", "a");
             Write(dir, "source/sub/b.txt", "b");
+            Write(dir, "source/sub/deep/c.txt", "c");
             string zip = Path.Combine(dir, "out.zip");
             Assert.True(ZipRename.Zip.ZipDirectory(source, ref zip));
 
             Assert.Equal(new[] { "a.txt" }, ZipRename.Zip.GetFiles(zip, "", "*.txt"));
             Assert.Equal(new[] { "sub/b.txt" }, ZipRename.Zip.GetFiles(zip, "sub", "*.txt"));
+            Assert.Equal(new[] { "sub/deep/c.txt" }, ZipRename.Zip.GetFiles(zip, "sub/deep", "*.txt"));
             using (Stream entry = ZipRename.Zip.GetStream(zip, "sub/b.txt"))
             {
                 Assert.Equal("b", new StreamReader(entry).ReadToEnd());

@@ -361,10 +361,10 @@ namespace ZipRename
 
             try
             {
-                // Path.GetDirectoryName returns entry folders with backslashes, so the requested
-                // path is converted to match. Both this comparison and the pattern match are
-                // case-sensitive.
-                path = path.Replace(@"/", @"\");
+                // Path.GetDirectoryName returns entry folders with the platform's separator
+                // (backslashes on Windows), so the requested path is converted to match. Both this
+                // comparison and the pattern match are case-sensitive.
+                path = path.Replace('/', Path.DirectorySeparatorChar);
 
                 List<string> files = new List<string>();
                 // Wildcards become a regex, e.g. "*.htm" gives "^.*\.htm$", and "?" matches one
