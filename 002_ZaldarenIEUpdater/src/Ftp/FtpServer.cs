@@ -54,7 +54,7 @@ namespace Zaldaren.IEUpdater.Ftp
                 while ((line = reader.ReadLine()) != null)
                 {
                     Match unix = UnixLine.Match(line);
-                    Match dos = DosLine.Match(line);
+                    Match dos;
                     if (unix.Success)
                     {
                         string name = unix.Groups[2].Value;
@@ -65,7 +65,7 @@ namespace Zaldaren.IEUpdater.Ftp
                         }
                         records.Add(new FtpListRecord(folderPath, name, unix.Groups[1].Value == "d"));
                     }
-                    else if (dos.Success)
+                    else if ((dos = DosLine.Match(line)).Success)
                     {
                         records.Add(new FtpListRecord(folderPath, dos.Groups[2].Value, dos.Groups[1].Value.ToUpper() == "<DIR>"));
                     }
