@@ -99,6 +99,13 @@ namespace Tests
             patcher.Reset();
             patcher.Progress.PatchType = PatcherType.Ftp;
             patcher.ScanZips = true;
+            // With no site to scan the scan still ends, and says it could not scan.
+            patcher.FtpConnectionInfo = null;
+            patcher.StartScan();
+            TestEnv.WaitWhile(() => patcher.Progress.Status == PatcherStatus.scanning);
+            Assert.Equal(PatcherStatus.complete, patcher.Progress.Status);
+            Assert.True(patcher.Progress.ErrorEncountered);
+
             patcher.FtpConnectionInfo = new Zaldaren.IEUpdater.Ftp.FtpConnectionInfo("127.0.0.1", TestEnv.FtpPort, "tester", "secret", "site1");
 
             ScanAndUpdate(patcher);

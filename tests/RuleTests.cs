@@ -45,6 +45,12 @@ namespace Tests
             Assert.Equal(MatchingFileStatus.upToDate, set.FindMatchingFile("en.js", TestEnv.Good("EN", "en.js"), "good").Status);
             Assert.Equal(MatchingFileStatus.upToDate, set.FindMatchingFile("en.js", Write(dir, "future.js", "// later\n" + good), "future").Status);
             Assert.Equal(MatchingFileStatus.unrecognized, set.FindMatchingFile("en.js", Write(dir, "other.js", "// other\n"), "other").Status);
+
+            // Files over a megabyte are not hashed, so a large file never matches a large bad copy.
+            Write(dir, "bad/big.js", new string('a', 1100000));
+            Write(dir, "good/big.js", "// good\n");
+            ReplaceFilePatchSet big = new ReplaceFilePatchSet(Path.Combine(dir, "good"), Path.Combine(dir, "bad"), "big.js");
+            Assert.Equal(MatchingFileStatus.unrecognized, big.FindMatchingFile("big.js", Write(dir, "big.js", new string('b', 1100000)), "big").Status);
         }
 
         [Theory]
@@ -186,12 +192,16 @@ namespace Tests
             string zip = Path.Combine(dir, "out.zip");
             Assert.True(ZipRename.Zip.ZipDirectory(source, ref zip));
 
-            Assert.Equal(new[] { "a.txt" }, ZipRename.Zip.GetFiles(zip, "", "*.txt"));
-            Assert.Equal(new[] { "sub/b.txt" }, ZipRename.Zip.GetFiles(zip, "sub", "*.txt"));
-            Assert.Equal(new[] { "sub/deep/c.txt" }, ZipRename.Zip.GetFiles(zip, "sub/deep", "*.txt"));
-            using (Stream entry = ZipRename.Zip.GetStream(zip, "sub/b.txt"))
+            // Listing and reading work while another reader has the archive open.
+            using (File.OpenRead(zip))
             {
-                Assert.Equal("b", new StreamReader(entry).ReadToEnd());
+                Assert.Equal(new[] { "a.txt" }, ZipRename.Zip.GetFiles(zip, "", "*.txt"));
+                Assert.Equal(new[] { "sub/b.txt" }, ZipRename.Zip.GetFiles(zip, "sub", "*.txt"));
+                Assert.Equal(new[] { "sub/deep/c.txt" }, ZipRename.Zip.GetFiles(zip, "sub/deep", "*.txt"));
+                using (Stream entry = ZipRename.Zip.GetStream(zip, "sub/b.txt"))
+                {
+                    Assert.Equal("b", new StreamReader(entry).ReadToEnd());
+                }
             }
 
             string withFolder = Path.Combine(dir, "folder.zip");

@@ -36,6 +36,11 @@ namespace Zaldaren.IEUpdater.PatchSets
 
             foreach (ReplacementFile replacemnt in Replacements)
             {
+                // A file too large to hash has an empty hash, which must not equal a large copy's.
+                if (hash.Length == 0)
+                {
+                    break;
+                }
                 // The first entry whose bad or good hash matches decides, so list order counts if
                 // hashes are shared.
                 if (replacemnt.BadHash == hash)

@@ -314,7 +314,7 @@ namespace ZipRename
                 throw new FileNotFoundException();
             }
 
-            FileStream fileStreamIn = File.Open(zipFileName, FileMode.Open);
+            FileStream fileStreamIn = File.OpenRead(zipFileName);
             ZipFile zipFile = new ZipFile(fileStreamIn);
             try
             {
@@ -410,7 +410,7 @@ namespace ZipRename
                 throw new FileNotFoundException();
             }
 
-            FileStream fileStreamIn = File.Open(zipFileName, FileMode.Open);
+            FileStream fileStreamIn = File.OpenRead(zipFileName);
             ZipFile zipFile = new ZipFile(fileStreamIn);
             try
             {

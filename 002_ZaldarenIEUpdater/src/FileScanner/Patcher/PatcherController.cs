@@ -71,7 +71,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
             {
                 if (FtpConnectionInfo == null)
                 {
-                    return;
+                    Progress.ErrorEncountered = true;
                 }
                 else
                 {
