@@ -46,9 +46,9 @@ namespace Zaldaren.IEUpdater.FileScanner.PatchSets
                 string tempPath = Path.GetTempFileName();
                 File.Copy(localPath, tempPath, true);
 
-                UpdateFile(tempPath);
+                bool updated = UpdateFile(tempPath);
 
-                retVal = new MatchingFile(MatchingFileStatus.needsUpdating, absPath, tempPath);
+                retVal = new MatchingFile(updated ? MatchingFileStatus.needsUpdating : MatchingFileStatus.errorNotScanned, absPath, tempPath);
                 retVal.DeleteReplacementOnDispose = true;
             }
             else

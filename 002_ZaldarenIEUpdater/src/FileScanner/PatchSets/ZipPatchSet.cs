@@ -87,19 +87,18 @@ namespace Zaldaren.IEUpdater.FileScanner.PatchSets
                 if (ex.Message.ToLower().Contains("password"))
                 {
                     ActivityLog.LogActivity("COULD NOT OPEN PASSWORD PROTECTED ZIP: " + absPath);
-                    // These errors pass tempFolder2 where the other results pass tempFolder.
-                    match = new MatchingZipFile(MatchingFileStatus.passwordProtectedZip, absPath, string.Empty, tempFolder2);
+                    match = new MatchingZipFile(MatchingFileStatus.passwordProtectedZip, absPath, string.Empty, tempFolder);
                 }
                 else
                 {
                     ActivityLog.LogActivity("COULD NOT OPEN ZIP: " + absPath);
-                    match = new MatchingZipFile(MatchingFileStatus.invalidZip, absPath, string.Empty, tempFolder2);
+                    match = new MatchingZipFile(MatchingFileStatus.invalidZip, absPath, string.Empty, tempFolder);
                 }
             }
             catch (System.Exception)
             {
                 ActivityLog.LogActivity("ERROR: " + absPath);
-                match = new MatchingZipFile(MatchingFileStatus.errorNotScanned, absPath, string.Empty, tempFolder2);
+                match = new MatchingZipFile(MatchingFileStatus.errorNotScanned, absPath, string.Empty, tempFolder);
             }
 
             return match;

@@ -102,12 +102,17 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
                     if (patchSet != null && ShouldRunPatchSet(patchSet))
                     {
                         string tempFile = ftpServer.DownloadFile(record.Fullpath);
-                        MatchingFile matchingFile = patchSet.FindMatchingFile(record.Filename, tempFile, record.Fullpath);
+                        try
+                        {
+                            MatchingFile matchingFile = patchSet.FindMatchingFile(record.Filename, tempFile, record.Fullpath);
 
-                        Progress.AddMatchingFile(matchingFile);
-
-                        // cleanup
-                        FileHelper.DeleteFile(tempFile);
+                            Progress.AddMatchingFile(matchingFile);
+                        }
+                        finally
+                        {
+                            // cleanup
+                            FileHelper.DeleteFile(tempFile);
+                        }
                     }
                 }
                 catch (Exception ex)
