@@ -69,6 +69,7 @@ namespace Zaldaren.IEUpdater
                 if (k != null)
                 {
                     k.SetValue("DoScanLocal", radioScanLocal.Checked.ToString());
+                    k.Close();
                 }
             }
             else
@@ -92,6 +93,7 @@ namespace Zaldaren.IEUpdater
                             radioScanFtp.Checked = true;
                         }
                     }
+                    k.Close();
                 }
             }
         }

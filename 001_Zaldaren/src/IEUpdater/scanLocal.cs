@@ -110,6 +110,8 @@ namespace Zaldaren.IEUpdater
             SafeCheckData data = new SafeCheckData();
             data.driveInfo = driveInfo;
             Thread checkThread = new Thread(new ParameterizedThreadStart(ThreadCheckIsDriveReady));
+            // A worker left behind on a hung drive must not keep the program from ending.
+            checkThread.IsBackground = true;
             checkThread.Start(data);
 
             // wait for up to 5 seconds

@@ -53,58 +53,62 @@ namespace Zaldaren.IEUpdater
             FileStream oStream = File.OpenRead(strFileName);
             StreamReader oRdr = new StreamReader(oStream);
 
-            do
+            try
             {
-                // ReadLine returns null on an empty file, so IndexOf would throw on the first
-                // pass.
-                line = oRdr.ReadLine();
-                nLine++;
-                if (!done_checking_version)
+                do
                 {
-                    // if not checked yet, see if this is version string line
-                    if (line.IndexOf(VERSION_STRING) >= 0)
+                    // ReadLine returns null on an empty file, which then reads as one empty line.
+                    line = oRdr.ReadLine() ?? "";
+                    nLine++;
+                    if (!done_checking_version)
                     {
-                        // read version: could be "4.0.0.0" or "5.0.0 (Dev)"
-                        oVersion = ParseVersionString(line);
-                        // if version is 6.0 or older without update number then flag it
-                        if (((oVersion.MajorVersion <= 5) || (oVersion.MajorVersion == 6 && oVersion.MinorVersion == 0)) && oVersion.UpdateVersion == 0)
+                        // if not checked yet, see if this is version string line
+                        if (line.IndexOf(VERSION_STRING) >= 0)
                         {
-                            // this file created by older version
-                            done_checking_version = true;
+                            // read version: could be "4.0.0.0" or "5.0.0 (Dev)"
+                            oVersion = ParseVersionString(line);
+                            // if version is 6.0 or older without update number then flag it
+                            if (((oVersion.MajorVersion <= 5) || (oVersion.MajorVersion == 6 && oVersion.MinorVersion == 0)) && oVersion.UpdateVersion == 0)
+                            {
+                                // this file created by older version
+                                done_checking_version = true;
+                            }
                         }
+                        else if (nLine > 15)
+                            break;
+                        // As in UpdateFile, nothing after the version line counts until it is old.
+                        continue;
                     }
-                    else if (nLine > 15)
-                        break;
-                    // As in UpdateFile, nothing after the version line counts until it is old.
-                    continue;
-                }
-                // Lines up to the marker are skipped; when no marker is found within 50 lines the
-                // file counts as not old.
-                if (!done_adding_version_test)
-                {
-                    if (line.IndexOf(ADD_MARKER) >= 0)
+                    // Lines up to the marker are skipped; when no marker is found within 50 lines the
+                    // file counts as not old.
+                    if (!done_adding_version_test)
                     {
-                        done_adding_version_test = true;
-                        continue;
+                        if (line.IndexOf(ADD_MARKER) >= 0)
+                        {
+                            done_adding_version_test = true;
+                            continue;
+                        }
+                        else if (nLine <= 50)
+                            continue;
+                        else
+                            break;
                     }
-                    else if (nLine <= 50)
-                        continue;
-                    else
+                    if (line.IndexOf(IE6_DEFINITION_FIND) >= 0)
+                    {
+                        isOld = true;
                         break;
-                }
-                if (line.IndexOf(IE6_DEFINITION_FIND) >= 0)
-                {
-                    isOld = true;
-                    break;
-                }
-                if (nLine > 100)
-                    break;
+                    }
+                    if (nLine > 100)
+                        break;
 
-            } while (!oRdr.EndOfStream);
-
-            // close current
-            oRdr.Close();
-            oStream.Close();
+                } while (!oRdr.EndOfStream);
+            }
+            finally
+            {
+                // close current
+                oRdr.Close();
+                oStream.Close();
+            }
 
             return isOld;
         }
@@ -202,94 +206,106 @@ namespace Zaldaren.IEUpdater
             FileStream oStreamTemp = File.Create(strTempFileName);
             StreamWriter oWrtr = new StreamWriter(oStreamTemp, encoding);
 
-            do
+            try
             {
-                line = oRdr.ReadLine();
-                nLine++;
-                if (!done_checking_version)
+                do
                 {
-                    // if not checked yet, see if this is version string line
-                    if (line.IndexOf(VERSION_STRING) >= 0)
+                    line = oRdr.ReadLine() ?? "";
+                    nLine++;
+                    if (!done_checking_version)
                     {
-                        // read version: could be "4.0.0.0" or "5.0.0 (Dev)"
-                        oVersion = ParseVersionString(line);
-                        // if version is 6.0 or older without update number then flag it
-                        if (((oVersion.MajorVersion <= 5) || (oVersion.MajorVersion == 6 && oVersion.MinorVersion == 0)) && oVersion.UpdateVersion == 0)
+                        // if not checked yet, see if this is version string line
+                        if (line.IndexOf(VERSION_STRING) >= 0)
                         {
-                            // this file created by older version
-                            done_checking_version = true;
-                            // Setting the update number to 1 makes later runs see UpdateVersion !=
-                            // 0 and leave the file alone.
-                            line = UpdateVersionString(line, oVersion.MajorVersion, oVersion.MinorVersion, 1);
+                            // read version: could be "4.0.0.0" or "5.0.0 (Dev)"
+                            oVersion = ParseVersionString(line);
+                            // if version is 6.0 or older without update number then flag it
+                            if (((oVersion.MajorVersion <= 5) || (oVersion.MajorVersion == 6 && oVersion.MinorVersion == 0)) && oVersion.UpdateVersion == 0)
+                            {
+                                // this file created by older version
+                                done_checking_version = true;
+                                // Setting the update number to 1 makes later runs see UpdateVersion !=
+                                // 0 and leave the file alone.
+                                line = UpdateVersionString(line, oVersion.MajorVersion, oVersion.MinorVersion, 1);
+                            }
                         }
-                    }
-                    else if (nLine > 15)
-                        break;
-
-                    // write this line to new html
-                    oWrtr.WriteLine(line);
-                }
-                else
-                {
-                    // Lines are copied until the marker; the five IE6Above lines are written right
-                    // after it so IE6 can use the variable further down.
-                    if (!done_adding_version_test)
-                    {
-                        // write current line
-                        oWrtr.WriteLine(line);
-                        if (line.IndexOf(ADD_MARKER) >= 0)
-                        {
-                            done_adding_version_test = true;
-                            // add the new lines after current
-                            oWrtr.WriteLine(IE6ABOVE_LINE1);
-                            oWrtr.WriteLine(IE6ABOVE_LINE2);
-                            oWrtr.WriteLine(IE6ABOVE_LINE3);
-                            oWrtr.WriteLine(IE6ABOVE_LINE4);
-                            oWrtr.WriteLine(IE6ABOVE_LINE5);
-
-                        }
-                        // Stopping early leaves a truncated temp file, but isOld is still false so
-                        // it is deleted rather than swapped in.
-                        if (nLine > 60)
+                        else if (nLine > 15)
                             break;
 
-                    }
-                    else if (!done_with_definition)
-                    {
-                        if (line.IndexOf(IE6_DEFINITION_FIND) >= 0)
-                        {
-                            isOld = true;
-                            done_with_definition = true;
-                            line = IE6_DEFINITION_REPLACE;
-                        }
+                        // write this line to new html
                         oWrtr.WriteLine(line);
                     }
                     else
                     {
-                        // now we need to remove non targetted browser conditions
-                        if (oVersion.MajorVersion <= 4)
+                        // Lines are copied until the marker; the five IE6Above lines are written right
+                        // after it so IE6 can use the variable further down.
+                        if (!done_adding_version_test)
                         {
-                            if (line.IndexOf(REMOVE_CONDITION) >= 0)
+                            // write current line
+                            oWrtr.WriteLine(line);
+                            if (line.IndexOf(ADD_MARKER) >= 0)
                             {
-                                line = line.Replace(REMOVE_CONDITION, "");
+                                done_adding_version_test = true;
+                                // add the new lines after current
+                                oWrtr.WriteLine(IE6ABOVE_LINE1);
+                                oWrtr.WriteLine(IE6ABOVE_LINE2);
+                                oWrtr.WriteLine(IE6ABOVE_LINE3);
+                                oWrtr.WriteLine(IE6ABOVE_LINE4);
+                                oWrtr.WriteLine(IE6ABOVE_LINE5);
+
                             }
-                        oWrtr.WriteLine(line);
+                            // Stopping early leaves a truncated temp file, but isOld is still false so
+                            // it is deleted rather than swapped in.
+                            if (nLine > 60)
+                                break;
+
+                        }
+                        else if (!done_with_definition)
+                        {
+                            if (line.IndexOf(IE6_DEFINITION_FIND) >= 0)
+                            {
+                                isOld = true;
+                                done_with_definition = true;
+                                line = IE6_DEFINITION_REPLACE;
+                            }
+                            oWrtr.WriteLine(line);
                         }
                         else
                         {
+                            // now we need to remove non targetted browser conditions
+                            if (oVersion.MajorVersion <= 4)
+                            {
+                                if (line.IndexOf(REMOVE_CONDITION) >= 0)
+                                {
+                                    line = line.Replace(REMOVE_CONDITION, "");
+                                }
                             oWrtr.WriteLine(line);
+                            }
+                            else
+                            {
+                                oWrtr.WriteLine(line);
+                            }
                         }
+
                     }
-
-                }
-            } while (!oRdr.EndOfStream);
-
-            // close current
-            oRdr.Close();
-            oStream.Close();
-            // close temp
-            oWrtr.Close();
-            oStreamTemp.Close();
+                } while (!oRdr.EndOfStream);
+            }
+            catch
+            {
+                // drop the partial copy
+                oWrtr.Close();
+                ZipRename.FileHelper.DeleteFile(strTempFileName);
+                throw;
+            }
+            finally
+            {
+                // close current
+                oRdr.Close();
+                oStream.Close();
+                // close temp
+                oWrtr.Close();
+                oStreamTemp.Close();
+            }
 
             // replace html with the updated copy, otherwise drop the temp file
             if (isOld)

@@ -108,6 +108,7 @@ namespace Zaldaren.IEUpdater
                     path = Path.GetDirectoryName(path);
                     path = Path.GetDirectoryName(path);
                 }
+                oKey.Close();
             }
 
             return path;
