@@ -1,7 +1,7 @@
 namespace Zaldaren.IEUpdater.PatchSets
 {
 	/// <summary>
-	/// Declared in a different namespace from the other delegates in this folder.
+	/// Declared in Zaldaren.IEUpdater.PatchSets, apart from the other delegates in FileScanner.PatchSets.
 	/// </summary>
 	public delegate bool CheckFutureDelegate(string filename);
 }
