@@ -34,7 +34,7 @@ namespace ZipRename
 
         #endregion
 
-        #region IDisposible Members
+        #region IDisposable Members
 
         public void Dispose()
         {

@@ -6,7 +6,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
     /// <summary>A matching file.</summary>
     public class MatchingFile : IDisposable
     {
-        #region V.A. Properties
+        #region Properties
 
         public MatchingFileStatus Status { get; set; }
         public string Filename { get; set; }
@@ -16,7 +16,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
 
         #endregion
 
-        #region V.C. Constructors
+        #region Constructors
 
         public MatchingFile(MatchingFileStatus status, string filename, string replacementFilename)
         {
@@ -31,7 +31,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
 
         #endregion
 
-        #region V.O. Other methods
+        #region Other methods
 
         private void DeleteFiles()
         {
@@ -41,7 +41,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
 
         #endregion
 
-        #region V.D. Destructors
+        #region Destructors
         #region IDisposable Members
         private bool disposed;
         public void Dispose()
@@ -76,13 +76,13 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
     /// <summary>A matching zip file.</summary>
     public class MatchingZipFile : MatchingFile
     {
-        #region V.A. Properties
+        #region Properties
 
         string ReplacementZipDirectory { get; set; }
         
         #endregion
 
-        #region V.C. Constructors
+        #region Constructors
 
         public MatchingZipFile(MatchingFileStatus status, string filename, string replacementFilename, string replacementZipDir)
             :base(status, filename, replacementFilename)
@@ -92,7 +92,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
 
         #endregion
 
-        #region V.O. Other methods
+        #region Other methods
 
         private void DeleteFiles()
         {
@@ -103,7 +103,7 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher.Design
 
         #endregion
 
-        #region V.D. Destructors
+        #region Destructors
         #region IDisposable Members
         private bool disposed;
         /// <summary>
