@@ -119,14 +119,14 @@ namespace Zaldaren.IEUpdater
             string version_only = "";
 
             // Precondition: the string contains VERSION_STRING followed by a space; otherwise
-            // endUnder is -1 and Substring throws.
-            int startUnder = strVersion.IndexOf(VERSION_STRING) + VERSION_STRING.Length;
-            int endUnder = strVersion.IndexOf(" ", startUnder);
+            // versionEnd is -1 and Substring throws.
+            int versionStart = strVersion.IndexOf(VERSION_STRING) + VERSION_STRING.Length;
+            int versionEnd = strVersion.IndexOf(" ", versionStart);
             oVersion.MajorVersion = 0;
             oVersion.MinorVersion = 0;
             oVersion.UpdateVersion = 0;
 
-            version_only = strVersion.Substring(startUnder, endUnder - startUnder);
+            version_only = strVersion.Substring(versionStart, versionEnd - versionStart);
             // split into array by dot delimiter
             string[] pieces = version_only.Split(new Char[] { '.' });
             if (pieces.Length >= 1)
@@ -146,10 +146,10 @@ namespace Zaldaren.IEUpdater
         public static string UpdateVersionString(string strVersion, int nMajorVersion, int nMinorVersion, int nUpdateVersion)
         {
             string newVersion = "";
-            int startUnder = strVersion.IndexOf(VERSION_STRING) + VERSION_STRING.Length;
-            int endUnder = strVersion.IndexOf(" ", startUnder);
+            int versionStart = strVersion.IndexOf(VERSION_STRING) + VERSION_STRING.Length;
+            int versionEnd = strVersion.IndexOf(" ", versionStart);
 
-            newVersion = strVersion.Substring(0, startUnder) + nMajorVersion.ToString() + "." + nMinorVersion.ToString() + "." + nUpdateVersion.ToString() + strVersion.Substring(endUnder);
+            newVersion = strVersion.Substring(0, versionStart) + nMajorVersion.ToString() + "." + nMinorVersion.ToString() + "." + nUpdateVersion.ToString() + strVersion.Substring(versionEnd);
 
             return newVersion;
         }

@@ -34,7 +34,7 @@ namespace Zaldaren.IEUpdater.PatchSets
             // Hashed once, then compared with every known bad and good hash.
             string hash = MD5Util.ComputeHash(localPath);
 
-            foreach (ReplacementFile replacemnt in Replacements)
+            foreach (ReplacementFile replacement in Replacements)
             {
                 // A file too large to hash has an empty hash, which must not equal a large copy's.
                 if (hash.Length == 0)
@@ -43,15 +43,15 @@ namespace Zaldaren.IEUpdater.PatchSets
                 }
                 // The first entry whose bad or good hash matches decides, so list order counts if
                 // hashes are shared.
-                if (replacemnt.BadHash == hash)
+                if (replacement.BadHash == hash)
                 {
-                    ActivityLog.LogActivity("REPLACE: " + absPath + "Matches: " + replacemnt.FileName);
-                    match = new MatchingFile(MatchingFileStatus.needsUpdating, absPath, replacemnt.FileName);
+                    ActivityLog.LogActivity("REPLACE: " + absPath + "Matches: " + replacement.FileName);
+                    match = new MatchingFile(MatchingFileStatus.needsUpdating, absPath, replacement.FileName);
                     break;
                 }
-                else if (replacemnt.GoodHash == hash)
+                else if (replacement.GoodHash == hash)
                 {
-                    ActivityLog.LogActivity("GOOD: " + absPath + "Matches: " + replacemnt.FileName);
+                    ActivityLog.LogActivity("GOOD: " + absPath + "Matches: " + replacement.FileName);
                     match = new MatchingFile(MatchingFileStatus.upToDate, absPath, string.Empty);
                     break;
                 }

@@ -45,8 +45,8 @@ namespace Zaldaren.IEUpdater.FileScanner.PatchSets
             Directory.CreateDirectory(tempFolder);
             // The unpacked tree must stay apart from the copied archive, so the archive is not
             // itself scanned as content.
-            string tempFolder2 = tempFolder + "\\ZipContent";
-            Directory.CreateDirectory(tempFolder2);
+            string contentFolder = tempFolder + "\\ZipContent";
+            Directory.CreateDirectory(contentFolder);
 
             try
             {
@@ -55,26 +55,26 @@ namespace Zaldaren.IEUpdater.FileScanner.PatchSets
                 // zip is copied over it.
                 File.Copy(localPath, tempFile, true);
 
-                if (ZipRename.Zip.UnZipFiles(tempFile, tempFolder2))
+                if (ZipRename.Zip.UnZipFiles(tempFile, contentFolder))
                 {
                     ZipPatcher patcher = new ZipPatcher(progress, patchsets, true);
-                    bool updatesFound = patcher.Search(tempFolder2);
+                    bool updatesFound = patcher.Search(contentFolder);
                     if (updatesFound)
                     {
                         ActivityLog.LogActivity("UPDATE: " + absPath);
                         patcher.Update();
-                        string tempFile2 = tempFolder + "\\updated.zip";
-                        ZipRename.Zip.ZipDirectory(tempFolder2, ref tempFile2);
+                        string updatedZip = tempFolder + "\\updated.zip";
+                        ZipRename.Zip.ZipDirectory(contentFolder, ref updatedZip);
                         // The rebuilt zip stays in tempFolder so that it can serve as the
                         // replacement source during Update.
-                        match = new MatchingZipFile(MatchingFileStatus.needsUpdating, absPath, tempFile2, tempFolder);
+                        match = new MatchingZipFile(MatchingFileStatus.needsUpdating, absPath, updatedZip, tempFolder);
                     }
                     else
                     {
                         ActivityLog.LogActivity("GOOD: " + absPath);
                         match = new MatchingZipFile(MatchingFileStatus.upToDate, absPath, string.Empty, tempFolder);
                     }
-                    ZipRename.FileHelper.DeleteDirectory(tempFolder2, true);
+                    ZipRename.FileHelper.DeleteDirectory(contentFolder, true);
                 }
                 else
                 {

@@ -174,12 +174,12 @@ namespace Zaldaren.IEUpdater.FileScanner.Patcher
                 }
                 // Counted after this folder's files and before its subfolders.
                 FoldersScanned++;
-                foreach (string folder2 in Directory.GetDirectories(folder))
+                foreach (string subfolder in Directory.GetDirectories(folder))
                 {
-                    bool doUpdatesExist2 = Search(folder2);
+                    bool subfolderHasUpdates = Search(subfolder);
                     // Recursion runs for every subfolder even after an update has been found, so
                     // all matches get recorded.
-                    doUpdatesExist = doUpdatesExist ? true : doUpdatesExist2;
+                    doUpdatesExist = doUpdatesExist ? true : subfolderHasUpdates;
                 }
             }
             catch (Exception ex)
