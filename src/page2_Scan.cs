@@ -74,8 +74,7 @@ namespace Zaldaren.IEUpdater
             }
             else
             {
-                RegistryKey k = null;
-                k = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Contoso\\FP10Updater\\1.0\\");
+                RegistryKey k = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Contoso\\FP10Updater\\1.0\\");
                 if (k != null)
                 {
                     object value = k.GetValue("DoScanLocal");

@@ -102,9 +102,7 @@ namespace Zaldaren.IEUpdater
                 case PatcherStatus.complete:
                     ListViewItem item = new ListViewItem();
                     item.Text = "Update Complete!";
-                    System.Drawing.Font font = new System.Drawing.Font("Tahoma", 8, System.Drawing.FontStyle.Bold);
-
-                    item.Font = font;
+                    item.Font = new System.Drawing.Font("Tahoma", 8, System.Drawing.FontStyle.Bold);
                     listUpdates.Items.Add(item);
                     item.Selected = true;
                     item.EnsureVisible();
